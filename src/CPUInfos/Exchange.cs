@@ -69,9 +69,10 @@ namespace CPUInfos
             {
                 fs = new FileStream(_shmPath, FileMode.OpenOrCreate,
                                     FileAccess.ReadWrite, FileShare.ReadWrite);
-                // Mapping CAPACITY bytes grows a new or short file to exactly 1 MiB. leaveOpen is
-                // true, so the stream is disposed here in finally and the mapping keeps the file
-                // open.
+                // A new or short file is first grown to exactly 1 MiB, since Mono does not map
+                // past a file's end. leaveOpen is true, so the stream is disposed here in finally
+                // and the mapping keeps the file open.
+                if (fs.Length < CAPACITY) fs.SetLength(CAPACITY);
                 _mmf = MemoryMappedFile.CreateFromFile(
                         fs, null, CAPACITY,
                         MemoryMappedFileAccess.ReadWrite,
