@@ -136,17 +136,26 @@ namespace CPUInfos
         // ---------------- 读 ----------------
         public T Read<T>()
         {
-            // The lock is static, so it orders threads in this process only. It does not order
-            // other processes that map the file.
+            // The lock is static, so it orders threads in this process only. Against a writer in
+            // another process, the copy is taken again until the counter is the same even value
+            // before and after it.
             _lockwrite.EnterReadLock();
             try
             {
-                int len = _acc.ReadInt32(0);
+                int seq, len;
+                byte[] buf;
+                do
+                {
+                    seq = _acc.ReadInt32(SEQ_OFFSET);
+                    Thread.MemoryBarrier();
+                    len = _acc.ReadInt32(0);
+                    buf = len <= 0 || len > SEQ_OFFSET ? null : new byte[len];
+                    if (buf != null) _acc.ReadArray(4, buf, 0, len);
+                    Thread.MemoryBarrier();
+                } while ((seq & 1) != 0 || seq != _acc.ReadInt32(SEQ_OFFSET));
                 // A zero, negative or oversized prefix, as in a new all-zero file, gives
                 // default(T) instead of an exception.
-                if (len <= 0 || len > SEQ_OFFSET) return default(T);
-                byte[] buf = new byte[len];
-                _acc.ReadArray(4, buf, 0, len);
+                if (buf == null) return default(T);
                 return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(buf));
             }
             finally

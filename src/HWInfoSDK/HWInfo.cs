@@ -69,6 +69,7 @@ namespace HWInfoSDK
 
         // bool __cdecl GetSensorValue(EREADING_TYPE eType, int iSensor, int index, SENSOR_READ_RESULT *pSensorReadResult);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         public delegate bool _HWi32_GetSensorValue(EREADING_TYPE eType, int iSensor, int index, ref SENSOR_READ_RESULT pSensorReadResult);
         #endregion
 
@@ -515,8 +516,10 @@ namespace HWInfoSDK
 		public struct SENSOR_READ_RESULT
 		{
 			/// <summary>
-			/// A bool field marshals as a 4-byte Win32 BOOL by default, not as a 1-byte C++ bool.
+			/// Marshalled as a 1-byte C++ bool, so leftover padding bytes are not read as true. The
+			/// double that follows is 8-aligned, so the layout is the same either way.
 			/// </summary>
+			[MarshalAs(UnmanagedType.I1)]
 			public bool IsValid;			// TRUE if the value (double) contains a valid reading; FALSE otherwise.
 			public double value;				// value of the given reading
 			/// <summary>

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace CPUInfos.Tests
@@ -10,11 +11,29 @@ namespace CPUInfos.Tests
     {
         private const int CAPACITY = 1 << 20;
 
-        /// <summary>The other process of the cross-process test: prints what it reads.</summary>
+        /// <summary>
+        /// The other process of the cross-process tests: prints what it reads or, given "write",
+        /// writes [0] and a thousand 1s in turn until it is killed.
+        /// </summary>
         private static void Main(string[] args)
         {
-            using (var reader = new Exchange("reader", args[0]))
-                Console.Write(JsonConvert.SerializeObject(reader.Read<int[]>()));
+            using (var other = new Exchange("other", args[0]))
+            {
+                if (args.Length == 1)
+                    Console.Write(JsonConvert.SerializeObject(other.Read<int[]>()));
+                else
+                    for (int i = 0; ; i++)
+                        other.Write(Enumerable.Repeat(i % 2, 1 + i % 2 * 999).ToArray());
+            }
+        }
+
+        private static Process StartOther(string arguments)
+        {
+            return Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPUInfos.Tests.exe") + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
         }
 
         private static string NewPath()
@@ -34,12 +53,7 @@ namespace CPUInfos.Tests
                     writer.Write(new[] { 1, 2 });
                     Assert.Equal(new[] { 1, 2 }, reader.Read<int[]>());
                 }
-                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CPUInfos.Tests.exe") + "\" \"" + path + "\"")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true
-                };
-                using (Process other = Process.Start(start))
+                using (Process other = StartOther("\"" + path + "\""))
                 {
                     Assert.Equal("[1,2]", other.StandardOutput.ReadToEnd());
                     other.WaitForExit();
@@ -48,6 +62,35 @@ namespace CPUInfos.Tests
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ReadWhileAnotherProcessWrites_GetsWholePayloads()
+        {
+            string path = NewPath();
+            using (var reader = new Exchange("reader", path))
+            using (Process writer = StartOther("\"" + path + "\" write"))
+            {
+                try
+                {
+                    int whole = 0;
+                    for (var clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 3000;)
+                    {
+                        int[] read = reader.Read<int[]>();
+                        if (read == null) continue;
+                        Assert.Equal(read[0] == 0 ? 1 : 1000, read.Length);
+                        Assert.All(read, value => Assert.Equal(read[0], value));
+                        whole++;
+                    }
+                    Assert.NotEqual(0, whole);
+                }
+                finally
+                {
+                    writer.Kill();
+                    writer.WaitForExit();
+                    File.Delete(path);
+                }
             }
         }
 
