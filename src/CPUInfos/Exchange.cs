@@ -107,11 +107,11 @@ namespace CPUInfos
             {
                 // 1. 读旧序号（第 1048572 偏移，占 4 字节）
                 if (_seq < 0)
-                    _seq = _acc.ReadInt32(CAPACITY - 4) & 0x7FFF_FFFE; // 最前置为偶数
+                    _seq = _acc.ReadInt32(SEQ_OFFSET) & 0x7FFF_FFFE; // 最前置为偶数
                 // Masking to 31 bits keeps the counter non-negative. At 0x7FFFFFFF the next step
                 // wraps to 0, so odd and even still alternate.
                 _seq = (_seq + 1) & 0x7FFF_FFFF;             // 奇数 → 正在写入
-                _acc.Write(CAPACITY - 4, _seq);
+                _acc.Write(SEQ_OFFSET, _seq);
                 Thread.MemoryBarrier();                     // 写屏障
 
                 // 2. 写 JSON
@@ -125,7 +125,7 @@ namespace CPUInfos
                 // With an even value the write is complete. A reader that sees the same even value
                 // before and after a copy knows the copy is whole.
                 _seq = (_seq + 1) & 0x7FFF_FFFF;             // 偶数 → 写入完成
-                _acc.Write(CAPACITY - 4, _seq);
+                _acc.Write(SEQ_OFFSET, _seq);
             }
             finally
             {
