@@ -653,7 +653,7 @@ namespace HWInfoSDK
 		/*
          * Export function delegates from the HWiNFO DLL.
          */
-		nint hDll = IntPtr.Zero; // Handle to the HWiNFO DLL
+		IntPtr hDll = IntPtr.Zero; // Handle to the HWiNFO DLL
 
         /// <summary>
         /// Public, writable fields. Each is set only once, in the constructor.
