@@ -643,8 +643,8 @@ namespace HWInfoSDK
 
             if (ptr != IntPtr.Zero)
             {
-                // The delegate calls straight into the DLL. The library handle is never freed in
-                // the code shown, so the function pointer stays valid.
+                // The delegate calls straight into the DLL. The library handle is never freed,
+                // so the function pointer stays valid.
                 return Marshal.GetDelegateForFunctionPointer(ptr, delegateType);
             }
             throw new System.Exception("Failed to load ordinal=" + ordinalNumber);
